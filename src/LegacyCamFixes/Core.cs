@@ -4,6 +4,8 @@ using Il2CppRUMBLE.Utilities;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(LegacyCamFixes.Core), LegacyCamFixes.BuildInfo.Name, LegacyCamFixes.BuildInfo.Version, LegacyCamFixes.BuildInfo.Author)]
+
 namespace LegacyCamFixes
 {
     /// <summary>
@@ -24,7 +26,7 @@ namespace LegacyCamFixes
         /// </summary>
         private static float headTilt =>
             Singleton<Il2CppRUMBLE.Managers.PlayerManager>.Instance?.LocalPlayer
-                ?.Controller?.PlayerVR?.Headset?.Transform?.eulerAngles.z ?? 0f;
+                ?.Controller?.PlayerVR?.headset?.Transform?.eulerAngles.z ?? 0f;
 
         private static float interpolatedHeadTilt = 0f;
 
