@@ -100,7 +100,7 @@ namespace LegacyCamFixes
         /// Matches the value-changed callback signature of old value then new value; only the new
         /// value is used.
         /// </summary>
-        public static void SetFadeScreen(bool e, bool enabled)
+        public static void SetFadeScreen(bool oldValue, bool enabled)
         {
             if (HasDeprecatedVersion)
             {
@@ -126,29 +126,29 @@ namespace LegacyCamFixes
 
             // The slider value acts as a time constant in seconds; clamping keeps the exponent
             // from dividing by zero.
-            float num1 = Mathf.Clamp(sliderValue, 0.0001f, float.MaxValue);
+            float timeConstant = Mathf.Clamp(sliderValue, 0.0001f, float.MaxValue);
             // Frame-rate independent smoothing: with a 0.1 s constant and a 0.0167 s frame, about
             // 15% of the gap closes each frame.
-            float num2 = 1f - Mathf.Exp(-Time.deltaTime / num1);
+            float smoothing = 1f - Mathf.Exp(-Time.deltaTime / timeConstant);
             // LerpAngle takes the short way across 0/360, so a roll from 359 to 1 degrees does not
             // swing through 180.
-            interpolatedHeadTilt = Mathf.LerpAngle(interpolatedHeadTilt, headTilt, num2);
+            interpolatedHeadTilt = Mathf.LerpAngle(interpolatedHeadTilt, headTilt, smoothing);
         }
 
         public static void UpdateCamera()
         {
             if (HasDeprecatedVersion) return;
             // Only the roll is replaced; the camera's own pitch and yaw are kept.
-            Vector3 vector3 = LegacyCam.gameObject.transform.rotation.eulerAngles;
+            Vector3 angles = LegacyCam.gameObject.transform.rotation.eulerAngles;
             if (LegacyCamFix.Config.HeadRoll.EditedValue)
             {
                 LegacyCam.gameObject.transform.rotation =
-                    Quaternion.Euler(vector3.x, vector3.y, interpolatedHeadTilt);
+                    Quaternion.Euler(angles.x, angles.y, interpolatedHeadTilt);
             }
             else
             {
                 LegacyCam.gameObject.transform.rotation =
-                    Quaternion.Euler(vector3.x, vector3.y, 0.0f);
+                    Quaternion.Euler(angles.x, angles.y, 0.0f);
             }
         }
 
