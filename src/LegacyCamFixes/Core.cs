@@ -122,11 +122,10 @@ namespace LegacyCamFixes
             if (!localPlayerLoaded)
                 return;
             // Smooth animation
-            float sliderValue = LegacyCam.rotationalSlider.value;
 
             // The slider value acts as a time constant in seconds; clamping keeps the exponent
             // from dividing by zero.
-            float timeConstant = Mathf.Clamp(sliderValue, 0.0001f, float.MaxValue);
+            float timeConstant = Mathf.Clamp(LegacyCam.rotationalSlider.value, 0.0001f, float.MaxValue);
             // Frame-rate independent smoothing: with a 0.1 s constant and a 0.0167 s frame, about
             // 15% of the gap closes each frame.
             float smoothing = 1f - Mathf.Exp(-Time.deltaTime / timeConstant);
